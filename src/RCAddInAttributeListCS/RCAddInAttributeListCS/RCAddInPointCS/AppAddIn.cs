@@ -90,7 +90,7 @@ namespace RCAddInAttributeListCS
             Drawing floorDrawing = ActiveDocument.Drawings["FLOOR"];
             if (floorDrawing == null)
             {
-                MessageBox.Show("部分図「FROOR」がありません。サンプル用の図面ファイルを開いてください。");
+                MessageBox.Show("部分図「FLOOR」がありません。サンプル用の図面ファイルを開いてください。");
                 return;
             }
 
