@@ -14,7 +14,7 @@ namespace RCAddInAttributeListCS
         //コマンドボタン名称
         string commandName = "表の作成";
 
-        string commandResistName = "DrawListCS";
+        string commandRegisteredName = "DrawListCS";
 
         #region アドインで実装されたスタートアップ イベント ハンドラー
         private void AppAddIn_Startup(object sender, System.EventArgs e)
@@ -25,7 +25,7 @@ namespace RCAddInAttributeListCS
             CommandManager.AddMacroCommand("RCAddInAttributeListCS", commandName, command_callback);
 
             //新規コマンド登録
-            Command command = CommandManager.AddCommand(commandResistName);
+            Command command = CommandManager.AddCommand(commandRegisteredName);
             command.Name = commandName;
 
             //パラメータリスト作成
@@ -62,7 +62,7 @@ namespace RCAddInAttributeListCS
 
         private void MacroCommand()
         {
-            CommandManager.ExecuteCommand(commandResistName);
+            CommandManager.ExecuteCommand(commandRegisteredName);
         }
 
         #region アドイン実装コード用のユーザー追加メソッド
@@ -78,7 +78,7 @@ namespace RCAddInAttributeListCS
         private void AppAddIn_Shutdown(object sender, System.EventArgs e)
         {
             CommandManager.RemoveMacroCommand(new MacroCommandCallback(MacroCommand));
-            CommandManager.RemoveCommand(commandResistName);
+            CommandManager.RemoveCommand(commandRegisteredName);
         }
 
         #endregion
