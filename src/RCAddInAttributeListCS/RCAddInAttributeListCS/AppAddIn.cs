@@ -192,27 +192,27 @@ namespace RCAddInAttributeListCS
 
             //縦線描画
             //最初の列の位置
-            double w = 0;
+            double prevColumnX = 0;
             //縦線描画
             for (int i = 0; i <= 3; i++)
             {
                 //列の位置計算
-                double ws = 0;
+                double columnX = 0;
                 if (i == 0)
                 {
-                    ws = locatePoint.X;
+                    columnX = locatePoint.X;
                 }
                 else
                 {
-                    ws = w + columnSizeArray[i - 1];
+                    columnX = prevColumnX + columnSizeArray[i - 1];
                 }
 
-                Point2d startPoint = Geometry.CreatePoint(ws, locatePoint.Y);
-                Point2d endPoint = Geometry.CreatePoint((ws), locatePoint.Y - tblHeight);
+                Point2d startPoint = Geometry.CreatePoint(columnX, locatePoint.Y);
+                Point2d endPoint = Geometry.CreatePoint((columnX), locatePoint.Y - tblHeight);
                 LineShape s = drawing.Shapes.AddLine(startPoint, endPoint);
                 s.Linetype = doc.Linetypes.GetLinetypeByNumber(1);      //線種
                 //最初の列の位置
-                w = ws;
+                prevColumnX = columnX;
             }
             //テキスト表示
             string[] textLine = new string[3];
