@@ -170,10 +170,10 @@ namespace RCAddInAttributeListCS
             }
 
             //表の余白
-            double tblMv = textHeight * 0.2;
+            double tblMargin = textHeight * 0.2;
 
             //表の行幅
-            double rowHeight = textHeight + tblMv * 2;
+            double rowHeight = textHeight + tblMargin * 2;
 
             //表の高さ
             double tblHeight = rowHeight * row;
@@ -217,13 +217,13 @@ namespace RCAddInAttributeListCS
             //テキスト表示
             string[] textLine = new string[3];
             double[] textLocatePointX = new double[3];
-            textLocatePointX[0] = locatePoint.X + tblMv;
-            textLocatePointX[1] = (locatePoint.X + columnSizeArray[0] + columnSizeArray[1]) - tblMv;
-            textLocatePointX[2] = (locatePoint.X + columnSizeArray[0] + columnSizeArray[1] + columnSizeArray[2]) - tblMv;
+            textLocatePointX[0] = locatePoint.X + tblMargin;
+            textLocatePointX[1] = (locatePoint.X + columnSizeArray[0] + columnSizeArray[1]) - tblMargin;
+            textLocatePointX[2] = (locatePoint.X + columnSizeArray[0] + columnSizeArray[1] + columnSizeArray[2]) - tblMargin;
             textLine[0] = "部品名";
             textLine[1] = "個数";
             textLine[2] = "金額";
-            double textLocatePointY = locatePoint.Y - rowHeight + tblMv;
+            double textLocatePointY = locatePoint.Y - rowHeight + tblMargin;
             //見出しのテキスト表示
             DrawPriceText(doc, drawing, textLine, textLocatePointX, textLocatePointY);
 
