@@ -194,7 +194,7 @@ namespace RCAddInAttributeListCS
             //最初の列の位置
             double prevColumnX = 0;
             //縦線描画
-            for (int i = 0; i <= 3; i++)
+            for (int i = 0; i <= columnSizeArray.Length; i++)
             {
                 //列の位置計算
                 double columnX = 0;
