@@ -51,7 +51,7 @@ namespace RCAddInAttributeListCS
             {
                 case ParameterItemType.POINT:
                     //配置点座標取得
-                    Point2d locatePoint = ((PointParameterItem)(paramItem)).Point;
+                    Point2d locatePoint = ((PointParameterItem)paramItem).Point;
 
                     //作図部品リスト作成
                     DrawPriceList(locatePoint);
@@ -208,7 +208,7 @@ namespace RCAddInAttributeListCS
                 }
 
                 Point2d startPoint = Geometry.CreatePoint(columnX, locatePoint.Y);
-                Point2d endPoint = Geometry.CreatePoint((columnX), locatePoint.Y - tblHeight);
+                Point2d endPoint = Geometry.CreatePoint(columnX, locatePoint.Y - tblHeight);
                 LineShape s = drawing.Shapes.AddLine(startPoint, endPoint);
                 s.Linetype = doc.Linetypes.GetLinetypeByNumber(1);      //線種
                 //最初の列の位置
